@@ -156,7 +156,7 @@ public sealed class ByteUtil
 
 		// Return the index of the first occurance, or -1
 		if (bFound == false) return -1;
-		return Index;
+		return Index - Token.Length;
     }
     // Wrapper method for string/bytes mix
 	public static long ByteFind(byte[] Bytes, string Token)
