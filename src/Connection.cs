@@ -340,6 +340,20 @@ public sealed partial class Connection
     }
 
 
+    //Splits the received bytes at Token with Limit; returns the line's text with its token still on
+    private string ReadLine(byte[] Line, string Token, int Limit, out bool Found)
+    {
+        ArrayList Parts = ByteUtil.ByteSplit(Line, Token, Limit);
+        Found = (Parts.Count > 1);
+        return Encoding.ASCII.GetString((byte[])Parts[0]) + (Found ? Token : "");
+    }
+
+    //The received line as it goes into the log, with any IPv4 address masked
+    private string toNoIp(string Line)
+    {
+        return System.Text.RegularExpressions.Regex.Replace(Line, @"\d{1,3}\.\d{1,3}\.\d{1,3}\.\d{1,3}", "x.x.x.x");
+    }
+
     private void DoThisFile(string thisfile)
     {
 
@@ -603,7 +617,7 @@ public sealed partial class Connection
 
     private void ConnectionRecordToLog(string outline)
     {
-        if (m_LogFileName == string.Empty)
+        if (m_LogFileName == string.Empty || m_LogFileName == StringTable.GetString(2178))
         {
             return;
         }
