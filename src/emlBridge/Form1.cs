@@ -1272,8 +1272,7 @@ namespace emlBridge
 				StringTable.GetString(3792), 
 				System.Windows.Forms.MessageBoxButtons.YesNo, 
 				System.Windows.Forms.MessageBoxIcon.Exclamation);
-			// The answer is compared by the text of the DialogResult name, not by the enum value.
-			if (dsr.ToString() == StringTable.GetString(11899)) 
+			if (dsr == DialogResult.Yes) 
 			{
 				try 
 				{	
