@@ -161,12 +161,9 @@ namespace Dart.PowerTCP.Sockets
 					Handler.Start(Client);
 				}
 			}
-			catch (SocketException)
+			catch (Exception)
 			{
-				// the listener was stopped
-			}
-			catch (ObjectDisposedException)
-			{
+				// the listener was stopped, perhaps before this thread began
 			}
 		}
 
