@@ -112,6 +112,8 @@ public sealed class ByteUtil
 		byte[] bSource = new ASCIIEncoding().GetBytes(Source);
 		ArrayList Response = new ArrayList();
 		Response = ByteSplit(bSource, bToken, Limit);
+		if (Response == null)
+			return null;
 		string[] Parts = new string[Response.Count];
 		for (int i = 0; i < Parts.Length; i++)
 			Parts[i] = Encoding.ASCII.GetString((byte[])Response[i]);

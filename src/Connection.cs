@@ -184,6 +184,7 @@ public sealed partial class Connection
                             break;
 
                         case "QUIT":
+                            DeleteMessages();
                             Response = ByteUtil.GetAsciiBytes("+OK Signing off\r\n");
                             ConnectionRecordToLog("Quit");
                             break;
@@ -209,6 +210,7 @@ public sealed partial class Connection
 
                         case "DELE":
                             //Mark the sent value as deleted;
+                            GetListing();
                             if (Values.Length == 2)
                                 Response = ByteUtil.GetAsciiBytes(GetDeleResponse(GetIntegerValue(Values[1])));
                             else
@@ -287,6 +289,7 @@ public sealed partial class Connection
             try
             {
                 m_Tcp.Close();
+                ConnectionRecordToLog(error);
             }
             catch (Exception p)
             {
@@ -377,7 +380,7 @@ public sealed partial class Connection
         }
         catch (Exception ex)
         {
-            System.Windows.Forms.MessageBox.Show(ex.ToString());
+            ConnectionRecordToLog(ex.ToString());
             ConnectionRecordToLog("Problem loading " + thisfile);
         }
     }
@@ -497,7 +500,7 @@ public sealed partial class Connection
                 try
                 {
                     Response = ByteUtil.GetAsciiBytes("+OK " + curMessage.Size.ToString() + " octets\r\n");
-                    Response = ByteUtil.ByteCat(Response, curMessage.ToArray());
+                    Response = ByteUtil.ByteCat(Response, ByteUtil.ByteReplace(curMessage.ToArray(), "\n.", "\n.."));
                     Response = ByteUtil.ByteCat(Response, ByteUtil.GetAsciiBytes(("\r\n.\r\n")));
                 }
                 catch
@@ -558,7 +561,7 @@ public sealed partial class Connection
                 try
                 {
                     Response = ByteUtil.GetAsciiBytes("+OK " + Index.ToString() + " " + curMessage.Size.ToString() + " octets\r\n");
-                    Response = ByteUtil.ByteCat(Response, curMessage.GetLines(LineCount));
+                    Response = ByteUtil.ByteCat(Response, ByteUtil.ByteReplace(curMessage.GetLines(LineCount), "\n.", "\n.."));
                     Response = ByteUtil.ByteCat(Response, ("\r\n.\r\n"));
                 }
                 catch

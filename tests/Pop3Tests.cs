@@ -58,7 +58,7 @@ public class Pop3Tests
 	}
 
 	[Fact]
-	public void RsetDeletesTheMarkedFilesOnlyWhenDeletingIsAllowed()
+	public void RsetAndQuitDeleteTheMarkedFilesOnlyWhenDeletingIsAllowed()
 	{
 		Helpers.WriteEml(Folder, "a.eml", "x");
 		Helpers.WriteEml(Folder, "b.eml", "y");
@@ -69,6 +69,18 @@ public class Pop3Tests
 		string Reply = Session("STAT", "DELE 1", "DELE 1", "LIST 1", "RETR 1", "RSET");
 		Assert.Contains("+OK\r\n-ERR\r\n-ERR\r\n-ERR\r\n", Reply);
 		Assert.Single(Directory.GetFiles(Folder));
+
+		Assert.Contains("+OK\r\n+OK Signing off", Session("DELE 1"));
+		Assert.Empty(Directory.GetFiles(Folder));
+	}
+
+	[Fact]
+	public void RetrAndTopDoubleTheDotThatStartsALine()
+	{
+		Helpers.WriteEml(Folder, "a.eml", "one\r\n.\r\n..two\r\n");
+		string Reply = Session("RETR 1", "TOP 1 2");
+		Assert.Contains("\r\n\r\none\r\n..\r\n...two\r\n\r\n.\r\n", Reply);
+		Assert.Contains("\r\n\r\none\r\n..\r\n.\r\n+OK Signing off", Reply);
 	}
 
 	[Fact]
