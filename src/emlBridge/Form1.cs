@@ -994,7 +994,10 @@ namespace emlBridge
 			else 
 			{
 				StartService();
-				RecordServiceStart();
+				if (server1.Active)
+				{
+					RecordServiceStart();
+				}
 			}
 		}
 		
@@ -1245,7 +1248,10 @@ namespace emlBridge
 		private void menuItem11_Click(object sender, System.EventArgs e)
 		{
 			StartService();
-			RecordServiceStart();
+			if (server1.Active)
+			{
+				RecordServiceStart();
+			}
 		}
 		
 		private void menuItem15_Click(object sender, System.EventArgs e)
@@ -1327,6 +1333,11 @@ namespace emlBridge
 							System.Windows.Forms.MessageBoxIcon.Information);
 						return;
 					}
+				}
+				else
+				{
+					MessageBox.Show(StringTable.GetString(12027), StringTable.GetString(3792), MessageBoxButtons.OK, MessageBoxIcon.Information);
+					return;
 				}
 				RecordToLog(StringTable.GetString(12505) + this.txtInputFolder.Text);				
 				// 25 is passed to mboxPack and is also the count checked below. Both output
