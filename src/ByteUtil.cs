@@ -22,7 +22,7 @@ public sealed class ByteUtil
 		Stream.TrimExcess();
 		Stream.Seek(0, System.IO.SeekOrigin.Begin);
 		byte[] Fixed = new byte[Stream.Length];
-		int iRead = Stream.Read(Fixed, 0, Fixed.Length);
+		Stream.Read(Fixed, 0, Fixed.Length);
 		return Fixed;
     }
     // Byte ByteReplace overloads for bytes/string, string/string arguments
@@ -91,7 +91,7 @@ public sealed class ByteUtil
 					long RemLen = Stream.Length - Stream.Position;
 					Stream.TrimExcess();
 					byte[] Rem = new byte[RemLen];
-					int iCopied = Stream.Read(Rem, 0, Rem.Length);
+					Stream.Read(Rem, 0, Rem.Length);
 					Parts.Add(Rem);
 				}
 				Found = false;
@@ -110,8 +110,7 @@ public sealed class ByteUtil
 	{
 		byte[] bToken = new ASCIIEncoding().GetBytes(Token);
 		byte[] bSource = new ASCIIEncoding().GetBytes(Source);
-		ArrayList Response = new ArrayList();
-		Response = ByteSplit(bSource, bToken, Limit);
+		ArrayList Response = ByteSplit(bSource, bToken, Limit);
 		if (Response == null)
 			return null;
 		string[] Parts = new string[Response.Count];
@@ -132,7 +131,6 @@ public sealed class ByteUtil
 
 	public static byte[] ByteCat(byte[] Destination, string Source)
 	{
-		byte[] tmp = ByteUtil.GetAsciiBytes(Source);
 		byte[] Response = new byte[Destination.Length + Source.Length];
 		Array.Copy(Destination, Response, Destination.Length);
 		Array.Copy(new ASCIIEncoding().GetBytes(Source), 0, Response, Destination.Length, Source.Length);

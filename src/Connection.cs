@@ -27,7 +27,7 @@ public sealed partial class Connection
     private bool m_registered = false;
     private bool m_IncludeSubFolders = false;
 
-    private int m_Port = 110;
+    private int m_Port = DefPort;
     private System.Windows.Forms.StatusBar m_statusBar1;
 
     private int MessageCount;
@@ -291,9 +291,8 @@ public sealed partial class Connection
                 m_Tcp.Close();
                 ConnectionRecordToLog(error);
             }
-            catch (Exception p)
+            catch
             {
-                string error2 = p.ToString();
             }
         }
     }
@@ -313,13 +312,13 @@ public sealed partial class Connection
             if ((Data.Length - iPos) < BufferSize)
             {
                 // We are at the end of the line, send the remainder of the data with iPos as our start index
-                Segment tmp = m_Tcp.Write(Data, iPos, Data.Length - iPos, System.Net.Sockets.SocketFlags.None);
+                m_Tcp.Write(Data, iPos, Data.Length - iPos, System.Net.Sockets.SocketFlags.None);
                 iPos = Data.Length;
             }
             else
             {
                 // We still have a ways to go, so send a small chunk and move up where we need to start writing
-                Segment tmp = m_Tcp.Write(Data, iPos, BufferSize, System.Net.Sockets.SocketFlags.None);
+                m_Tcp.Write(Data, iPos, BufferSize, System.Net.Sockets.SocketFlags.None);
                 iPos += BufferSize;
             }
         }
@@ -359,9 +358,6 @@ public sealed partial class Connection
 
     private void DoThisFile(string thisfile)
     {
-
-        String fileandpath = Path.GetFileName(thisfile);
-
         try
         {
             PopMessage curMessage = new PopMessage(thisfile);
@@ -373,7 +369,7 @@ public sealed partial class Connection
             }
 
             //Add message and increment
-            int newItemIndex = m_Messages.Add(curMessage);
+            m_Messages.Add(curMessage);
             this.m_BoxSize = this.m_BoxSize + curMessage.Size;
             MessageCount++;
             ConnectionRecordToLog("POP GetListing - Including " + thisfile);
