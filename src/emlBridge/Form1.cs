@@ -666,8 +666,7 @@ namespace emlBridge
 						}		
 						catch (Exception ex1)
 						{
-							System.Windows.Forms.DialogResult sr;
-							sr = System.Windows.Forms.MessageBox.Show(StringTable.GetString(7613) + arg + StringTable.GetString(7696) + ex1, 
+							System.Windows.Forms.MessageBox.Show(StringTable.GetString(7613) + arg + StringTable.GetString(7696) + ex1, 
 								StringTable.GetString(7703), 
 								System.Windows.Forms.MessageBoxButtons.OK, 
 								System.Windows.Forms.MessageBoxIcon.Exclamation);
@@ -684,8 +683,7 @@ namespace emlBridge
 						}		
 						catch (Exception ex1)
 						{
-							System.Windows.Forms.DialogResult sr;
-							sr = System.Windows.Forms.MessageBox.Show(StringTable.GetString(7613) + arg + StringTable.GetString(7696) + ex1, 
+							System.Windows.Forms.MessageBox.Show(StringTable.GetString(7613) + arg + StringTable.GetString(7696) + ex1, 
 								StringTable.GetString(7703), 
 								System.Windows.Forms.MessageBoxButtons.OK, 
 								System.Windows.Forms.MessageBoxIcon.Exclamation);
@@ -713,8 +711,7 @@ namespace emlBridge
 						}		
 						catch (Exception ex1)
 						{
-							System.Windows.Forms.DialogResult sr;
-							sr = System.Windows.Forms.MessageBox.Show(StringTable.GetString(7613) + arg + StringTable.GetString(7696) + ex1, 
+							System.Windows.Forms.MessageBox.Show(StringTable.GetString(7613) + arg + StringTable.GetString(7696) + ex1, 
 								StringTable.GetString(7703), 
 								System.Windows.Forms.MessageBoxButtons.OK, 
 								System.Windows.Forms.MessageBoxIcon.Exclamation);
@@ -739,8 +736,7 @@ namespace emlBridge
 						}		
 						catch (Exception ex1)
 						{
-							System.Windows.Forms.DialogResult sr;
-							sr = System.Windows.Forms.MessageBox.Show(StringTable.GetString(7613) + arg + StringTable.GetString(7696) + ex1, 
+							System.Windows.Forms.MessageBox.Show(StringTable.GetString(7613) + arg + StringTable.GetString(7696) + ex1, 
 								StringTable.GetString(7703), 
 								System.Windows.Forms.MessageBoxButtons.OK, 
 								System.Windows.Forms.MessageBoxIcon.Exclamation);
@@ -765,8 +761,7 @@ namespace emlBridge
 						}		
 						catch (Exception ex1)
 						{
-							System.Windows.Forms.DialogResult sr;
-							sr = System.Windows.Forms.MessageBox.Show(StringTable.GetString(7613) + arg + StringTable.GetString(7696) + ex1, 
+							System.Windows.Forms.MessageBox.Show(StringTable.GetString(7613) + arg + StringTable.GetString(7696) + ex1, 
 								StringTable.GetString(7703), 
 								System.Windows.Forms.MessageBoxButtons.OK, 
 								System.Windows.Forms.MessageBoxIcon.Exclamation);
@@ -791,8 +786,7 @@ namespace emlBridge
 						}		
 						catch (Exception ex1)
 						{
-							System.Windows.Forms.DialogResult sr;
-							sr = System.Windows.Forms.MessageBox.Show(StringTable.GetString(7613) + arg + StringTable.GetString(7696) + ex1, 
+							System.Windows.Forms.MessageBox.Show(StringTable.GetString(7613) + arg + StringTable.GetString(7696) + ex1, 
 								StringTable.GetString(7703), 
 								System.Windows.Forms.MessageBoxButtons.OK, 
 								System.Windows.Forms.MessageBoxIcon.Exclamation);
@@ -817,8 +811,7 @@ namespace emlBridge
 						}		
 						catch (Exception ex1)
 						{
-							System.Windows.Forms.DialogResult sr;
-							sr = System.Windows.Forms.MessageBox.Show(StringTable.GetString(7613) + arg + StringTable.GetString(7696) + ex1, 
+							System.Windows.Forms.MessageBox.Show(StringTable.GetString(7613) + arg + StringTable.GetString(7696) + ex1, 
 								StringTable.GetString(7703), 
 								System.Windows.Forms.MessageBoxButtons.OK, 
 								System.Windows.Forms.MessageBoxIcon.Exclamation);
@@ -835,8 +828,7 @@ namespace emlBridge
 						}		
 						catch (Exception ex1)
 						{
-							System.Windows.Forms.DialogResult sr;
-							sr = System.Windows.Forms.MessageBox.Show(StringTable.GetString(7613) + arg + StringTable.GetString(7696) + ex1, 
+							System.Windows.Forms.MessageBox.Show(StringTable.GetString(7613) + arg + StringTable.GetString(7696) + ex1, 
 								StringTable.GetString(7703), 
 								System.Windows.Forms.MessageBoxButtons.OK, 
 								System.Windows.Forms.MessageBoxIcon.Exclamation);
@@ -853,8 +845,7 @@ namespace emlBridge
 						}		
 						catch (Exception ex1)
 						{
-							System.Windows.Forms.DialogResult sr;
-							sr = System.Windows.Forms.MessageBox.Show(StringTable.GetString(7613) + arg + StringTable.GetString(7696) + ex1, 
+							System.Windows.Forms.MessageBox.Show(StringTable.GetString(7613) + arg + StringTable.GetString(7696) + ex1, 
 								StringTable.GetString(7703), 
 								System.Windows.Forms.MessageBoxButtons.OK, 
 								System.Windows.Forms.MessageBoxIcon.Exclamation);
@@ -964,16 +955,14 @@ namespace emlBridge
 				// message and the generic one that shows the whole exception.
 				if (-1 < ex.ToString().IndexOf(StringTable.GetString(7979)))
 				{
-					System.Windows.Forms.DialogResult sr;
-					sr = System.Windows.Forms.MessageBox.Show(StringTable.GetString(8129), 
+					System.Windows.Forms.MessageBox.Show(StringTable.GetString(8129), 
 						StringTable.GetString(8361), 
 						System.Windows.Forms.MessageBoxButtons.OK, 
 						System.Windows.Forms.MessageBoxIcon.Exclamation);
 				}
 				else
 				{
-					System.Windows.Forms.DialogResult sr;
-					sr = System.Windows.Forms.MessageBox.Show(StringTable.GetString(8402) + ex, 
+					System.Windows.Forms.MessageBox.Show(StringTable.GetString(8402) + ex, 
 						StringTable.GetString(8489), 
 						System.Windows.Forms.MessageBoxButtons.OK, 
 						System.Windows.Forms.MessageBoxIcon.Exclamation);
@@ -1009,7 +998,7 @@ namespace emlBridge
 				{
 					if (!Directory.Exists(txtLogLocation.Text))
 					{
-						DirectoryInfo di = Directory.CreateDirectory(txtLogLocation.Text);
+						Directory.CreateDirectory(txtLogLocation.Text);
 					}
 					// The file name part depends on whether the folder text already ends with the
 					// 4239 text; the browse button always adds it. RecordToLog and
@@ -1073,8 +1062,7 @@ namespace emlBridge
 			Perverted_Visitor.Description=StringTable.GetString(8714);
 			Perverted_Visitor.SelectedPath=this.txtInputFolder.Text;
 			Perverted_Visitor.ShowNewFolderButton = false;
-			DialogResult mydr = DialogResult.None;
-			mydr = Perverted_Visitor.ShowDialog ();
+			DialogResult mydr = Perverted_Visitor.ShowDialog ();
 
 			if (mydr == DialogResult.OK)
 			{
@@ -1103,8 +1091,7 @@ namespace emlBridge
 			string myName=Assembly.GetExecutingAssembly().GetName().Name;
 			string myVersion=Assembly.GetExecutingAssembly().GetName().Version.ToString();
 			string myYear=DateTime.Now.Year.ToString();
-			System.Windows.Forms.DialogResult sr;
-			sr = System.Windows.Forms.MessageBox.Show(myName + StringTable.GetString(8823) + myVersion + StringTable.GetString(8848) + myYear + StringTable.GetString(8879), 
+			System.Windows.Forms.MessageBox.Show(myName + StringTable.GetString(8823) + myVersion + StringTable.GetString(8848) + myYear + StringTable.GetString(8879), 
 				StringTable.GetString(10737), 
 				System.Windows.Forms.MessageBoxButtons.OK, 
 				System.Windows.Forms.MessageBoxIcon.Information);
@@ -1291,8 +1278,7 @@ namespace emlBridge
 				} 
 				catch (Exception ext) 
 				{
-					System.Windows.Forms.DialogResult sr;
-					sr = System.Windows.Forms.MessageBox.Show(StringTable.GetString(12027), 
+					System.Windows.Forms.MessageBox.Show(StringTable.GetString(12027), 
 						StringTable.GetString(3792), 
 						System.Windows.Forms.MessageBoxButtons.OK, 
 						System.Windows.Forms.MessageBoxIcon.Information);
@@ -1315,7 +1301,7 @@ namespace emlBridge
 					RecordToLog(StringTable.GetString(12327) + ThunderbirdOutputFolder);
 					try 
 					{
-						DirectoryInfo xdirInf = Directory.CreateDirectory(ThunderbirdOutputFolder);
+						Directory.CreateDirectory(ThunderbirdOutputFolder);
 						// This file sits beside the output folder: its path is the folder path
 						// with the 12376 text removed plus the 12385 text. Any stale copy of it is
 						// removed first.
@@ -1326,8 +1312,7 @@ namespace emlBridge
 					}
 					catch 
 					{
-						System.Windows.Forms.DialogResult sr;
-						sr = System.Windows.Forms.MessageBox.Show(StringTable.GetString(12394), 
+						System.Windows.Forms.MessageBox.Show(StringTable.GetString(12394), 
 							StringTable.GetString(3792), 
 							System.Windows.Forms.MessageBoxButtons.OK, 
 							System.Windows.Forms.MessageBoxIcon.Information);
@@ -1353,7 +1338,7 @@ namespace emlBridge
 					StringTable.GetString(12530));
 
 				this.Enabled = false;
-				DialogResult FormOut = np.ShowDialog();
+				np.ShowDialog();
 				this.Enabled = true;
 				if ((MessageCount > 25) && (true != this.xbitwise))
 				{
@@ -1446,7 +1431,7 @@ namespace emlBridge
 				{
 					if (!Directory.Exists(txtLogLocation.Text))
 					{
-						DirectoryInfo di = Directory.CreateDirectory(txtLogLocation.Text);
+						Directory.CreateDirectory(txtLogLocation.Text);
 					}
 					if (txtLogLocation.Text.EndsWith(StringTable.GetString(4239)))
 					{
@@ -1460,8 +1445,7 @@ namespace emlBridge
 				}
 				catch (Exception ex10)
 				{
-					System.Windows.Forms.DialogResult sr;
-					sr = System.Windows.Forms.MessageBox.Show(StringTable.GetString(8576) + ex10, 
+					System.Windows.Forms.MessageBox.Show(StringTable.GetString(8576) + ex10, 
 						StringTable.GetString(8683), 
 						System.Windows.Forms.MessageBoxButtons.OK, 
 						System.Windows.Forms.MessageBoxIcon.Exclamation);
@@ -1523,8 +1507,7 @@ namespace emlBridge
 			Perverted_Log_Visitor.Description=StringTable.GetString(13504);
 			Perverted_Log_Visitor.SelectedPath=this.txtLogLocation.Text;
 			Perverted_Log_Visitor.ShowNewFolderButton = false;
-			DialogResult mydr = DialogResult.None;
-			mydr = Perverted_Log_Visitor.ShowDialog ();
+			DialogResult mydr = Perverted_Log_Visitor.ShowDialog ();
 
 			if (mydr == DialogResult.OK)
 			{
@@ -1602,10 +1585,10 @@ namespace emlBridge
 			}
 			catch (Exception)
 			{
-				DialogResult mydr = MessageBox.Show(StringTable.GetString(13760));
+				MessageBox.Show(StringTable.GetString(13760));
 				return;
 			}
-			DialogResult mydr2 = MessageBox.Show(StringTable.GetString(13902));
+			MessageBox.Show(StringTable.GetString(13902));
 			return;
 		}
 
