@@ -1058,15 +1058,15 @@ namespace emlBridge
 
 		private void btnBrowseForInputFolder_Click(object sender, System.EventArgs e)
 		{
-			FolderBrowserDialog Perverted_Visitor = new FolderBrowserDialog();
-			Perverted_Visitor.Description=StringTable.GetString(8714);
-			Perverted_Visitor.SelectedPath=this.txtInputFolder.Text;
-			Perverted_Visitor.ShowNewFolderButton = false;
-			DialogResult mydr = Perverted_Visitor.ShowDialog ();
+			FolderBrowserDialog FolderBrowser = new FolderBrowserDialog();
+			FolderBrowser.Description=StringTable.GetString(8714);
+			FolderBrowser.SelectedPath=this.txtInputFolder.Text;
+			FolderBrowser.ShowNewFolderButton = false;
+			DialogResult mydr = FolderBrowser.ShowDialog ();
 
 			if (mydr == DialogResult.OK)
 			{
-				txtInputFolder.Text=Perverted_Visitor.SelectedPath+StringTable.GetString(4239);
+				txtInputFolder.Text=FolderBrowser.SelectedPath+StringTable.GetString(4239);
 			}
 		}
 
@@ -1106,13 +1106,13 @@ namespace emlBridge
 		private void Form1_Load(object sender, System.EventArgs e)
 		{
 			Version myVersion = Assembly.GetExecutingAssembly().GetName().Version;
-			string xmyVersion = myVersion.Major.ToString() + StringTable.GetString(4220)
+			string myVersionText = myVersion.Major.ToString() + StringTable.GetString(4220)
 				+ myVersion.Minor.ToString() + StringTable.GetString(4220)
 				+ myVersion.Build.ToString();
 			if (xbitwise)
 			{
 				this.menuItem3.Visible=false;
-				this.Text=StringTable.GetString(10748) + xmyVersion;
+				this.Text=StringTable.GetString(10748) + myVersionText;
 			}
 			else
 			{
@@ -1126,7 +1126,7 @@ namespace emlBridge
 				this.chkLocalHost.Enabled=false;
 				this.chkAllowDelete.Checked=false;
 				this.chkAllowDelete.Enabled=false;
-				this.Text = StringTable.GetString(10807) + xmyVersion + StringTable.GetString(10856);
+				this.Text = StringTable.GetString(10807) + myVersionText + StringTable.GetString(10856);
 			}
 		
 			notifyIcon1.Visible = false;
@@ -1365,17 +1365,17 @@ namespace emlBridge
 			if (File.Exists(outpath + StringTable.GetString(4239) + filename)) 
 			{
 				string certainname;
-				int context=1;
+				int number=1;
 				//increment certain value
 				while(true) 
 				{
 					// Counting starts at 1 and stops at the first free name. For a taken "a.eml"
 					// the candidates are "a", the 13498 text, "1", the 13501 text and ".eml", then
 					// the same with "2". The full path is returned.
-					certainname=outpath+StringTable.GetString(4239)+Path.GetFileNameWithoutExtension(filename)+StringTable.GetString(13498)+context+StringTable.GetString(13501)+Path.GetExtension(filename);
+					certainname=outpath+StringTable.GetString(4239)+Path.GetFileNameWithoutExtension(filename)+StringTable.GetString(13498)+number+StringTable.GetString(13501)+Path.GetExtension(filename);
 					if (File.Exists(certainname)) 
 					{
-						context++;
+						number++;
 					}
 					else
 					{
@@ -1395,18 +1395,18 @@ namespace emlBridge
 			if (Directory.Exists(outpath + StringTable.GetString(4239) + filename)) 
 			{
 				string certainname, certainpath;
-				int context=1;
+				int number=1;
 				//increment certain value
 				while(true) 
 				{
 					// Path.GetExtension treats text after the last dot as an extension, so the
 					// number goes before it. For example, a taken "mail.old" gives "mail" + 6645
 					// text + "1" + ".old", then "2", and so on.
-					certainname=Path.GetFileNameWithoutExtension(filename)+StringTable.GetString(6645)+context+Path.GetExtension(filename);
+					certainname=Path.GetFileNameWithoutExtension(filename)+StringTable.GetString(6645)+number+Path.GetExtension(filename);
 					certainpath=outpath+StringTable.GetString(4239)+certainname;
 					if (Directory.Exists(certainpath)) 
 					{
-						context++;
+						number++;
 					}
 					else
 					{
@@ -1503,16 +1503,16 @@ namespace emlBridge
 
 		private void button1_Click(object sender, System.EventArgs e)
 		{
-			FolderBrowserDialog Perverted_Log_Visitor = new FolderBrowserDialog();
-			Perverted_Log_Visitor.Description=StringTable.GetString(13504);
-			Perverted_Log_Visitor.SelectedPath=this.txtLogLocation.Text;
-			Perverted_Log_Visitor.ShowNewFolderButton = false;
-			DialogResult mydr = Perverted_Log_Visitor.ShowDialog ();
+			FolderBrowserDialog LogFolderBrowser = new FolderBrowserDialog();
+			LogFolderBrowser.Description=StringTable.GetString(13504);
+			LogFolderBrowser.SelectedPath=this.txtLogLocation.Text;
+			LogFolderBrowser.ShowNewFolderButton = false;
+			DialogResult mydr = LogFolderBrowser.ShowDialog ();
 
 			if (mydr == DialogResult.OK)
 			{
 				// The appended 4239 text makes the log name take the 8520 form.
-				txtLogLocation.Text=Perverted_Log_Visitor.SelectedPath+StringTable.GetString(4239);
+				txtLogLocation.Text=LogFolderBrowser.SelectedPath+StringTable.GetString(4239);
 			}
 		}
 
